@@ -1,0 +1,6 @@
+namespace com.hp.btb.cee.util
+{
+	public class StringUtil
+	{
+	}
+}
