@@ -40,7 +40,10 @@ static int startJob(const char *path, const char *script, const char *args[5])
 		return 0;
 	fclose(file);
 	if(pipe2(fds, O_CLOEXEC) != 0)
+	{
+		unlink(path);
 		return 0;
+	}
 	child = fork();
 	if(child == 0)
 	{
