@@ -122,7 +122,7 @@ namespace com.hp.btb.cee.manager
 				}
 				// With name checking on, the file must be called its decimal CRC-32 plus the
 				// extension.
-				if(!fi.Name.Equals(Convert.ToString(crc32) + "." + mValidExtension))
+				if(!fi.Name.ToLower().Equals(Convert.ToString(crc32) + "." + mValidExtension))
 				{
 					if(bStream != null)
 						bStream.Close();
