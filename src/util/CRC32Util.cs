@@ -44,7 +44,7 @@ namespace com.hp.btb.cee.util
 				CalcCrc32((byte)_byte_buff, ref crc);
 			}
 
-			return crc = ~ crc;
+			return ~ crc;
 		}
 		/// <summary>
 		/// Each char is cut to its low byte, so non-ASCII text gives a different result than its
@@ -57,7 +57,7 @@ namespace com.hp.btb.cee.util
 			{
 				CalcCrc32((byte)_str_buff[i], ref crc);
 			}
-			return crc = ~ crc;
+			return ~ crc;
 		}
 
 		public long getCRC32(byte[] _buffer)
@@ -67,14 +67,14 @@ namespace com.hp.btb.cee.util
 			{
 				CalcCrc32(_buffer[i], ref crc);
 			}
-			return crc = ~ crc;
+			return ~ crc;
 		}
 
 		private void CalcCrc32(byte _byte_buff, ref uint _crc32_value)
 		{
 			// Table lookup advances the CRC by one byte: the low byte is mixed with the input and
 			// the rest is shifted down.
-			_crc32_value = (uint) ((_crc32_value >> 8) ^ tableCRC32_[_byte_buff ^ (_crc32_value & 0x000000ff)]);
+			_crc32_value = (_crc32_value >> 8) ^ tableCRC32_[_byte_buff ^ (_crc32_value & 0x000000ff)];
 		}
 	}
 }
